@@ -10,8 +10,9 @@ using NiceIO;
 var root = new NPath(Directory.CreateTempSubdirectory("hello").FullName);
 foreach (var file in new[] { "main.cpp", "src/util.cpp", "hello.natvis" })
 {
-    Directory.CreateDirectory(root.Combine(file).Parent.ToString());
-    File.WriteAllText(root.Combine(file).ToString(), "");
+    var path = root.Combine(file);
+    Directory.CreateDirectory(path.Parent.ToString());
+    File.WriteAllText(path.ToString(), "");
 }
 Paths.ProjectRoot = root;
 Backend.Current = new ImmediateBackend(root.Combine("artifacts"));
